@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class TowerTypes : MonoBehaviour
 {
-  private UnityScript.Lang.Array towers = new UnityScript.Lang.Array();
+  public UnityScript.Lang.Array towers = new UnityScript.Lang.Array();
 
   public Transform[] prefabs;
 

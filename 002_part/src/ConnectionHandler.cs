@@ -23,7 +23,7 @@ public class ConnectionHandler : UnityEngine.MonoBehaviour
     private bool probingPublicIP = false;
     private float timer = 0.0f;
     private string testStatus = "Connection test in progress...";
-    private string testMessage = "Test in progress.";
+    public string testMessage = "Test in progress.";
     private string shouldEnableNatMessage = string.Empty;
 
     /// <summary>

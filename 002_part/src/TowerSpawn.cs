@@ -17,7 +17,7 @@ public class TowerSpawn : MonoBehaviour
 	
 	TowerTypes towerTypes;
 	
-	Buttons buttons;
+	dynamic buttons;
 	
 	int towerId;
 	int towerTypeInfoId;
@@ -75,7 +75,7 @@ public class TowerSpawn : MonoBehaviour
 			Screen.height - Input.mousePosition.y > towersWindowRect.y + towerRectY && Screen.height - Input.mousePosition.y < towersWindowRect.y + towerRectY + 60)
 			{
 				towerTypeInfoId = i;
-				GUI.Window(6,new Rect(Input.mousePosition.x + infoWindowRectX,Screen.height - Input.mousePosition.y - 110,150,110),infoWindow,towerTypes.towers[i].towerName.ToString());
+				GUI.Window(6,new Rect(Input.mousePosition.x + infoWindowRectX,Screen.height - Input.mousePosition.y - 110,150,110),new GUI.WindowFunction(infoWindow),towerTypes.towers[i].towerName.ToString());
 				GUI.BringWindowToFront(6);
 			}
 			
