@@ -87,10 +87,10 @@ public class Shell
                 break;
             case "click":
             {
-                var nth = 1;
-                var text = rest;
-                if (words.Length > 2 && int.TryParse(words[^1], out var n)) { nth = n; text = rest.Substring(0, rest.Length - words[^1].Length).Trim(); }
-                if (!GUI.FindClickPoint(GUI.LastPass, text, nth, out var point)) { output.WriteLine("no control: " + text); return true; }
+                var found = GUI.FindClickPoint(GUI.LastPass, rest, 1, out var point);
+                if (!found && words.Length > 2 && int.TryParse(words[^1], out var n))
+                    found = GUI.FindClickPoint(GUI.LastPass, rest.Substring(0, rest.Length - words[^1].Length).Trim(), n, out point);
+                if (!found) { output.WriteLine("no control: " + rest); return true; }
                 Click(point, 0);
                 break;
             }
