@@ -79,7 +79,7 @@ namespace UnityEngine
         internal struct Shape
         {
             public Collider collider;
-            public bool box, trigger, body;
+            public bool box;
             public Vector3 centre, half;
             public float radius;
         }
@@ -89,7 +89,10 @@ namespace UnityEngine
         struct Found { public Collider collider; public float surface, centre; public int index; }
 
         static Dictionary<long, Pair> touching = new Dictionary<long, Pair>(), next = new Dictionary<long, Pair>();
-        static readonly List<Shape> shapes = new List<Shape>();
+        static Shape[] shapes = new Shape[256];
+        static int[] kinds = new int[256], order = new int[256];
+        static float[] minX = new float[256];
+        static readonly List<(int, int)> hits = new List<(int, int)>();
         static readonly List<Found> found = new List<Found>();
         static readonly List<(GameObject to, string method, Collider other)> messages = new List<(GameObject, string, Collider)>();
 
@@ -168,39 +171,61 @@ namespace UnityEngine
                         go.transform.position += rb.velocity * dt;
             }
 
-            shapes.Clear();
+            // Gather the shapes in Live order, then sweep along x: only shapes whose x extents
+            // overlap are tested, and the touching pairs are sorted back into Live order.
+            int n = 0;
             foreach (var go in Engine.Live)
             {
                 if (!go.active || go.destroyed) continue;
                 foreach (var comp in go.components)
                 {
                     if (!(comp is Collider c) || c.destroyed) continue;
+                    if (n == shapes.Length)
+                    {
+                        Array.Resize(ref shapes, n * 2); Array.Resize(ref kinds, n * 2);
+                        Array.Resize(ref minX, n * 2); Array.Resize(ref order, n * 2);
+                    }
                     var s = c.World();
-                    s.trigger = c.isTrigger;
-                    s.body = HasBody(go);
-                    shapes.Add(s);
+                    float ext = s.box ? s.half.x : s.radius;
+                    shapes[n] = s;
+                    kinds[n] = (c.isTrigger ? 1 : 0) | (HasBody(go) ? 2 : 0);
+                    minX[n] = s.centre.x - ext;
+                    order[n] = n++;
                 }
             }
+            Array.Sort(minX, order, 0, n);
+
+            hits.Clear();
+            for (int p = 0; p < n; p++)
+            {
+                int i = order[p], ka = kinds[i];
+                ref Shape a = ref shapes[i];
+                float maxX = a.centre.x + (a.box ? a.half.x : a.radius);
+                for (int q = p + 1; q < n && minX[q] <= maxX; q++)
+                {
+                    int j = order[q];
+                    // a pair counts when one side is a trigger (1) and one side has a body (2)
+                    if ((ka | kinds[j]) != 3) continue;
+                    ref Shape b = ref shapes[j];
+                    if (!ReferenceEquals(a.collider.gameObjectRef, b.collider.gameObjectRef) && Touch(in a, in b))
+                        hits.Add(i < j ? (i, j) : (j, i));
+                }
+            }
+            hits.Sort();
 
             next.Clear();
             messages.Clear();
-            int n = shapes.Count;
-            for (int i = 0; i < n; i++)
+            foreach (var (i, j) in hits)
             {
-                var a = shapes[i];
-                for (int j = i + 1; j < n; j++)
-                {
-                    var b = shapes[j];
-                    if (!(a.trigger || b.trigger) || !(a.body || b.body)) continue;
-                    if (a.collider.gameObjectRef == b.collider.gameObjectRef || !Touch(a, b)) continue;
-                    var pair = a.collider.id < b.collider.id ? new Pair { a = a.collider, b = b.collider } : new Pair { a = b.collider, b = a.collider };
-                    long key = Key(pair.a, pair.b);
-                    next[key] = pair;
-                    string method = touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter";
-                    messages.Add((pair.a.gameObjectRef, method, pair.b));
-                    messages.Add((pair.b.gameObjectRef, method, pair.a));
-                }
+                Collider a = shapes[i].collider, b = shapes[j].collider;
+                var pair = a.id < b.id ? new Pair { a = a, b = b } : new Pair { a = b, b = a };
+                long key = Key(pair.a, pair.b);
+                next[key] = pair;
+                string method = touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter";
+                messages.Add((a.gameObjectRef, method, b));
+                messages.Add((b.gameObjectRef, method, a));
             }
+            Array.Clear(shapes, 0, n);
             int stayAndEnter = messages.Count;
             foreach (var kv in touching)
                 if (!next.ContainsKey(kv.Key) && Alive(kv.Value.a) && Alive(kv.Value.b))
@@ -231,7 +256,8 @@ namespace UnityEngine
         {
             touching.Clear();
             next.Clear();
-            shapes.Clear();
+            Array.Clear(shapes);
+            hits.Clear();
             messages.Clear();
             found.Clear();
         }
@@ -248,7 +274,7 @@ namespace UnityEngine
 
         static bool Alive(Collider c) => !c.destroyed && !c.gameObjectRef.destroyed && c.gameObjectRef.active;
 
-        static bool Dead(Collider c, GameObject go) => c.destroyed || c.gameObjectRef == go || c.gameObjectRef.destroyed;
+        static bool Dead(Collider c, GameObject go) => c.destroyed || ReferenceEquals(c.gameObjectRef, go) || c.gameObjectRef.destroyed;
 
         /// <summary>True when the object or one of its parents has a Rigidbody.</summary>
         static bool HasBody(GameObject go)
@@ -267,8 +293,8 @@ namespace UnityEngine
                     && Math.Abs(a.centre.z - b.centre.z) <= a.half.z + b.half.z;
             if (a.box) return SqrDistanceToBox(b.centre, a) <= b.radius * b.radius;
             if (b.box) return SqrDistanceToBox(a.centre, b) <= a.radius * a.radius;
-            float r = a.radius + b.radius;
-            return (a.centre - b.centre).sqrMagnitude <= r * r;
+            float r = a.radius + b.radius, dx = a.centre.x - b.centre.x, dy = a.centre.y - b.centre.y, dz = a.centre.z - b.centre.z;
+            return dx * dx + dy * dy + dz * dz <= r * r;
         }
 
         static float SqrDistanceToBox(Vector3 p, in Shape box)
