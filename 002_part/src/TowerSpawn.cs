@@ -186,7 +186,7 @@ public class TowerSpawn : MonoBehaviour
 	{
 		var tower = towerTypes.towers[towerId];
 		playerObj.GetComponent<PlayerInfo>().addPoints(-tower.towerPrice);
-		var spawn = Network.Instantiate(tower.towerPrefab, spawnPoint,Quaternion.identity,0) as GameObject;
+		var spawn = Network.Instantiate(tower.towerPrefab, spawnPoint,Quaternion.identity,0) as Transform;
 		spawn.GetComponent<Tower>().initializeTower(towerId);
 	}
 	

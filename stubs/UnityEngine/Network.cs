@@ -177,7 +177,7 @@ namespace UnityEngine
         static readonly List<Pending> pending = new List<Pending>();
         static readonly Dictionary<string, NetworkView> views = new Dictionary<string, NetworkView>();
         static readonly HashSet<int> sendingDisabled = new HashSet<int>();
-        static Task<ConnectionTesterStatus> test;
+        static ConnectionTesterStatus? test;
         static TcpListener listener;
         static Conn server;
         static NetworkPeerType peer;
@@ -421,26 +421,24 @@ namespace UnityEngine
 
         public static void SetLevelPrefix(int prefix) => LevelPrefix = prefix;
 
-        /// <summary>Really tests that a listener on this machine can be reached; Undetermined until the try ends.</summary>
+        /// <summary>Really tests that a listener on this machine can be reached; the first call answers Undetermined while it tries.</summary>
         public static ConnectionTesterStatus TestConnection()
         {
-            test ??= Task.Run(() =>
+            if (test != null) return test.Value;
+            try
             {
-                try
+                var listener = new TcpListener(IPAddress.Loopback, 0);
+                listener.Start();
+                using (var client = new TcpClient())
                 {
-                    var listener = new TcpListener(IPAddress.Loopback, 0);
-                    listener.Start();
-                    using (var client = new TcpClient())
-                    {
-                        client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
-                        using var accepted = listener.AcceptTcpClient();
-                    }
-                    listener.Stop();
-                    return ConnectionTesterStatus.PublicIPIsConnectable;
+                    client.Connect(IPAddress.Loopback, ((IPEndPoint)listener.LocalEndpoint).Port);
+                    using var accepted = listener.AcceptTcpClient();
                 }
-                catch (SocketException) { return ConnectionTesterStatus.Error; }
-            });
-            return test.IsCompleted ? test.Result : ConnectionTesterStatus.Undetermined;
+                listener.Stop();
+                test = ConnectionTesterStatus.PublicIPIsConnectable;
+            }
+            catch (SocketException) { test = ConnectionTesterStatus.Error; }
+            return ConnectionTesterStatus.Undetermined;
         }
 
         public static ConnectionTesterStatus TestConnectionNAT() => TestConnection();

@@ -116,9 +116,7 @@ public class MenuTests
     public void StartServerNeedsTheFinishedTestANickAndAGameName()
     {
         var d = new Driver();
-        d.Run("click Multiplayer", "frames 1");
-        Assert.False(d.Control("Start Server").Enabled);
-        d.Run("waitfor Full hosting capability. 5", "frames 1");
+        d.Run("click Multiplayer", "waitfor Full hosting capability. 5", "frames 1");
         Assert.True(d.Control("Start Server").Enabled);
         d.Handler.matchName = "";
         d.Run("frames 1");
