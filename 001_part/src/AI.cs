@@ -549,7 +549,7 @@ public class AI : MonoBehaviour
 			{
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", roll, RuntimeServices.GetSlice(options[l], string.Empty, new object[] { 0 }))) && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", roll, RuntimeServices.GetSlice(options[checked(l + 1)], string.Empty, new object[] { 0 }))))
 				{
-					chosen = l;
+					chosen = l + 1;
 				}
 			}
 			// Only minion upgrades are carried out here, and their price is deducted directly.
@@ -704,12 +704,12 @@ public class AI : MonoBehaviour
 				chosen = 0;
 			}
 			// The roll is checked against each pair of neighbouring cumulative bounds, and the
-			// last matching pair sets chosen.
+			// option at the upper bound of the matching pair is chosen.
 			for (int j = 0; j < checked(options.length - 1); j = checked(j + 1))
 			{
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", roll, RuntimeServices.GetSlice(options[j], string.Empty, new object[] { 0 }))) && RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_LessThanOrEqual", roll, RuntimeServices.GetSlice(options[checked(j + 1)], string.Empty, new object[] { 0 }))))
 				{
-					chosen = j;
+					chosen = j + 1;
 				}
 			}
 			// The chosen option's raw weights are added to its lane's running totals. This is why
