@@ -218,7 +218,7 @@ namespace UnityEngine
                     point = new Vector2(r.x + w * Math.Max(0, i) + w / 2, r.y + r.height / 2);
                     return true;
                 }
-                if (c.Text != text && c.Caption != text) continue;
+                if (c.Text != text && c.Caption != text && OneLine(c.Caption) != text) continue;
                 if (--nth > 0) continue;
                 point = new Vector2(r.x + r.width / 2, r.y + r.height / 2);
                 return true;

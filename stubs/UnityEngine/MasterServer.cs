@@ -82,13 +82,15 @@ namespace UnityEngine
         /// <summary>Rewrites this process's host file with the server's current counts.</summary>
         internal static void Refresh()
         {
-            var entry = new Entry
-            {
-                processId = Environment.ProcessId, ip = "127.0.0.1", port = Network.ListenPort, useNat = Network.UseNat,
-                connectedPlayers = 1 + Network.ClientCount, playerLimit = Network.maxConnections + 1,
-            };
             lock (sync)
             {
+                // Counted inside the lock: socket threads refresh too, and a count taken before
+                // another thread's write must not be written after it.
+                var entry = new Entry
+                {
+                    processId = Environment.ProcessId, ip = "127.0.0.1", port = Network.ListenPort, useNat = Network.UseNat,
+                    connectedPlayers = 1 + Network.ClientCount, playerLimit = Network.maxConnections + 1,
+                };
                 if (registered == null) return;
                 entry.gameType = registered[0];
                 entry.gameName = registered[1];
