@@ -290,9 +290,9 @@ public class GameTests
     }
 
     [Fact]
-    public void TheHarderComputerWaitsLessBetweenWaves()
+    public void TheHarderComputerWaitsLessBetweenWavesAndSaves()
     {
-        var (sent, first) = (new int[3], new float[3]);
+        var (sent, first, saves) = (new int[3], new float[3], new int[3]);
         foreach (var (option, level) in new[] { ("easy", 0), ("medium", 1), ("hard", 2) })
         {
             var d = Start("Single Player", option == "easy" ? null : option, "Start Game");
@@ -301,8 +301,13 @@ public class GameTests
                 if (d.Player.minionsProducedEnemy != last) { last = d.Player.minionsProducedEnemy; waves.Add(Time.time); }
             first[level] = waves[0];
             sent[level] = d.Player.minionsProducedEnemy;
+            // Below 150 points saving is weighed by difficulty: the hard computer mostly saves, the medium one never.
+            d.Player.enemyPoints = 100;
+            var ai = GameObject.Find("AI").GetComponent<AI>();
+            saves[level] = Enumerable.Range(0, 40).Count(_ => (int)ai.ChooseTower()[1] == -1);
             Assert.Empty(Engine.Errors);
         }
+        Assert.True(saves[1] == 0 && saves[2] > 30, string.Join(" ", saves));
         Assert.True(first[0] == first[1] && first[1] == first[2], string.Join(" ", first)); // the first waves wait their create time and 2 s
         Assert.True(sent[0] < sent[1] && sent[1] < sent[2], string.Join(" ", sent)); // later ones 20, 10 or 0 s more
     }
