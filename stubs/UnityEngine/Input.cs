@@ -8,7 +8,7 @@ namespace UnityEngine
     public static class Input
     {
         static float guiX, guiY;
-        static readonly bool[] down = new bool[3], held = new bool[3], up = new bool[3];
+        static readonly bool[] down = new bool[3], held = new bool[3];
         static readonly HashSet<string> keysDown = new HashSet<string>(), keysHeld = new HashSet<string>();
         static string typed = "";
 
@@ -19,7 +19,6 @@ namespace UnityEngine
 
         public static bool GetMouseButtonDown(int button) => button >= 0 && button < 3 && down[button];
         public static bool GetMouseButton(int button) => button >= 0 && button < 3 && held[button];
-        public static bool GetMouseButtonUp(int button) => button >= 0 && button < 3 && up[button];
         public static bool GetKey(string name) => name != null && keysHeld.Contains(name.ToLowerInvariant());
         public static bool GetKeyDown(string name) => name != null && keysDown.Contains(name.ToLowerInvariant());
 
@@ -43,10 +42,10 @@ namespace UnityEngine
         /// <summary>Text typed this frame; '\b' in it erases one character in the focused text field.</summary>
         public static void Type(string text) { typed += text ?? ""; }
 
-        /// <summary>End of a frame: clears what lasts one frame; a button held this frame reads as up next frame.</summary>
+        /// <summary>End of a frame: clears what lasts one frame.</summary>
         public static void EndFrame()
         {
-            for (int i = 0; i < 3; i++) { up[i] = held[i]; down[i] = held[i] = false; }
+            for (int i = 0; i < 3; i++) down[i] = held[i] = false;
             keysDown.Clear(); keysHeld.Clear(); typed = "";
         }
 
@@ -54,7 +53,6 @@ namespace UnityEngine
         public static void Reset()
         {
             EndFrame();
-            for (int i = 0; i < 3; i++) up[i] = false;
             guiX = guiY = 0;
         }
     }

@@ -148,9 +148,7 @@ namespace UnityEngine
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value.x, value.y, value.z); }
-        public Vector3 forward => rotation * Vector3.forward;
         public Transform root => parentRef == null ? this : parentRef.root;
-        public int childCount => children.Count;
 
         public Transform parent
         {
