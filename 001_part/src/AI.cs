@@ -83,7 +83,7 @@ public class AI : MonoBehaviour
 		playerInfo = GameObject.Find("Player").GetComponent("PlayerInfo");
 		chObj = GameObject.Find("ConnectionHandler").GetComponent("ConnectionHandler");
 		// Difficulty setting 0 maps to a delay of 20, setting 1 to 10, and any other setting to 0.
-		// This value is added to spawn intervals and used in the save weight.
+		// This value is added to spawn intervals.
 		if (RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(chObj, "difficulty"), 0))
 		{
 			difficulty = 20;
@@ -480,14 +480,14 @@ public class AI : MonoBehaviour
 			// markerIndex follows the order of spawnMarkers, which BuildTower indexes back into.
 			markerIndex = checked(markerIndex + 1);
 		}
-		int total = 0;
+		float total = 0f;
 		// The "save points" option grows the further enemyPoints is below 150, so a poor AI tends
-		// to do nothing. For example, with difficulty 0 and 100 points, the weight is (150-100)*5
-		// = 250, and it is squared on difficulty setting 2.
+		// to do nothing. For example, with difficulty setting 0 and 100 points, the weight is
+		// (150-100)*5 = 250, and it is squared on difficulty setting 2.
 		object saveWeight = RuntimeServices.InvokeBinaryOperator("op_Subtraction", 150, UnityRuntimeServices.GetProperty(playerInfo, "enemyPoints"));
 		if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", saveWeight, 0)))
 		{
-			saveWeight = RuntimeServices.InvokeBinaryOperator("op_Multiply", saveWeight, RuntimeServices.InvokeBinaryOperator("op_Subtraction", 5, difficulty));
+			saveWeight = RuntimeServices.InvokeBinaryOperator("op_Multiply", saveWeight, RuntimeServices.InvokeBinaryOperator("op_Subtraction", 5, UnityRuntimeServices.GetProperty(chObj, "difficulty")));
 			if (RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(chObj, "difficulty"), 2))
 			{
 				saveWeight = RuntimeServices.InvokeBinaryOperator("op_Multiply", saveWeight, saveWeight);
@@ -529,7 +529,7 @@ public class AI : MonoBehaviour
 			while (optionEnumerator.MoveNext())
 			{
 				UnityScript.Lang.Array option = (UnityScript.Lang.Array)RuntimeServices.Coerce(optionEnumerator.Current, typeof(UnityScript.Lang.Array));
-				total = RuntimeServices.UnboxInt32(RuntimeServices.InvokeBinaryOperator("op_Addition", total, option[0]));
+				total = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", total, option[0]));
 				UnityRuntimeServices.Update(optionEnumerator, option);
 			}
 			// This uses the same cumulative-fraction roll as makeChoice. For example, option
@@ -632,7 +632,7 @@ public class AI : MonoBehaviour
 				object powerScore = RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeBinaryOperator("op_Multiply", powerWeight, RuntimeServices.InvokeBinaryOperator("op_Addition", lineValues[2], 100f)), lineValues[2]);
 				UnityRuntimeServices.Update(lineEnumerator, lineValues);
 				// The 0.01 scale is applied evenly to every option, so it only shrinks the weights
-				// before they are summed into the integer total.
+				// before they are summed into the total.
 				object score = RuntimeServices.InvokeBinaryOperator("op_Multiply", 0.01f, RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.InvokeBinaryOperator("op_Addition", speedScore, lifeScore), powerScore));
 				// These are per-lane population caps, checked against slot 3. A big wave needs at
 				// most 6 minions on the lane, choiceType 1 at most 6, and any other type at most
@@ -660,7 +660,7 @@ public class AI : MonoBehaviour
 			choiceIndex = 0;
 			lineIndex = checked(lineIndex + 1);
 		}
-		int total = 0;
+		float total = 0f;
 		object[] result;
 		// If no option passes the caps, the result is (-1, -1). SpawnMinions treats -1 as "send
 		// nothing" and retries after 5 seconds.
@@ -686,7 +686,7 @@ public class AI : MonoBehaviour
 			while (optionEnumerator.MoveNext())
 			{
 				UnityScript.Lang.Array option = (UnityScript.Lang.Array)RuntimeServices.Coerce(optionEnumerator.Current, typeof(UnityScript.Lang.Array));
-				total = RuntimeServices.UnboxInt32(RuntimeServices.InvokeBinaryOperator("op_Addition", total, option[0]));
+				total = RuntimeServices.UnboxSingle(RuntimeServices.InvokeBinaryOperator("op_Addition", total, option[0]));
 				UnityRuntimeServices.Update(optionEnumerator, option);
 			}
 			// The weights are turned into running cumulative fractions of the total. For example,
@@ -1059,10 +1059,17 @@ public class AI : MonoBehaviour
 			names.Push(((UnityEngine.Object)marker).name);
 		}
 		names.Sort();
+		string previous = null;
 		IEnumerator enumerator = UnityRuntimeServices.GetEnumerator(names);
 		while (enumerator.MoveNext())
 		{
 			string text = (string)RuntimeServices.Coerce(enumerator.Current, typeof(string));
+			// A name shared by several markers comes once here: its pass already takes them all.
+			if (text == previous)
+			{
+				continue;
+			}
+			previous = text;
 			for (int j = 0; j < markers.Length; j = checked(j + 1))
 			{
 				GameObject marker = markers[j];
