@@ -194,7 +194,8 @@ public class GameTests
         var d = Start("Training", null, "Start Training");
         var m = SendScout(d);
         var a = m.minionAttr;
-        var shot = ((TowerAttributes)GameObject.Find("Tower Spawn").GetComponent<TowerTypes>().towers[3]).getCopy();
+        var cannon = (TowerAttributes)GameObject.Find("Tower Spawn").GetComponent<TowerTypes>().towers[3];
+        var shot = cannon.getCopy();
         (a.lifePoints, a.armorPoints, shot.shotPower) = (1000, 50, 40);
         m.towerHit(shot, -1); // 40 less 50/(50+50) of it = 20; flat 40 - 50 is less
         Assert.Equal(980, a.lifePoints, 3);
@@ -226,6 +227,16 @@ public class GameTests
         Assert.Equal((20f, 1f), (m.poison, m.poisonTime));
         d.Run("wait 1.1");
         Assert.Equal((0f, 0f), (m.slowdown, m.poison));
+
+        // A splash shot whose second target is gone hits the first once and goes.
+        var first = SendScout(d);
+        var splash = (Transform)UnityEngine.Object.Instantiate(cannon.towerPrefab.GetComponent<Tower>().shot, first.transform.position, Quaternion.identity);
+        splash.GetComponent<Shot>().initializeSplashShotTower(first.gameObject, m.gameObject, shot);
+        UnityEngine.Object.Destroy(m.gameObject);
+        (first.minionAttr.lifePoints, first.minionAttr.armorPoints) = (1000, 0);
+        d.Run("frames 30");
+        Assert.True(splash == null);
+        Assert.Equal(900, first.minionAttr.lifePoints, 3);
         Assert.Empty(Engine.Errors);
     }
 
@@ -292,7 +303,7 @@ public class GameTests
     [Fact]
     public void TheHarderComputerWaitsLessBetweenWavesAndSaves()
     {
-        var (sent, first, saves) = (new int[3], new float[3], new int[3]);
+        var (sent, first, saves, upgrades) = (new int[3], new float[3], new int[3], new int[3]);
         foreach (var (option, level) in new[] { ("easy", 0), ("medium", 1), ("hard", 2) })
         {
             var d = Start("Single Player", option == "easy" ? null : option, "Start Game");
@@ -301,15 +312,32 @@ public class GameTests
                 if (d.Player.minionsProducedEnemy != last) { last = d.Player.minionsProducedEnemy; waves.Add(Time.time); }
             first[level] = waves[0];
             sent[level] = d.Player.minionsProducedEnemy;
-            // Below 150 points saving is weighed by difficulty: the hard computer mostly saves, the medium one never.
-            d.Player.enemyPoints = 100;
+            // Below 150 points the computer may save (weighed by 150 less its points and by the difficulty setting)
+            // or upgrade a minion type at 80, then 90 (each type, the last listed too) instead of building.
             var ai = GameObject.Find("AI").GetComponent<AI>();
-            saves[level] = Enumerable.Range(0, 40).Count(_ => (int)ai.ChooseTower()[1] == -1);
+            for (int i = 0; i < 40; i++)
+            {
+                d.Player.enemyPoints = 100;
+                if ((int)ai.ChooseTower()[1] == -1 && d.Player.enemyPoints == 100) saves[level]++;
+            }
+            upgrades[level] = GameObject.Find("Minion Spawn").GetComponent<MinionTypes>().enemyMinions.Cast<MinionAttributes>().Count(t => t.upgradesCounter > 1);
             Assert.Empty(Engine.Errors);
         }
-        Assert.True(saves[1] == 0 && saves[2] > 30, string.Join(" ", saves));
+        Assert.True(saves.All(n => n > 0) && upgrades.All(n => n == 4), string.Join(" ", saves) + " / " + string.Join(" ", upgrades));
         Assert.True(first[0] == first[1] && first[1] == first[2], string.Join(" ", first)); // the first waves wait their create time and 2 s
         Assert.True(sent[0] < sent[1] && sent[1] < sent[2], string.Join(" ", sent)); // later ones 20, 10 or 0 s more
+    }
+
+    [Fact]
+    public void TheComputerSpreadsItsWavesOverTheLanes()
+    {
+        Start("Single Player", null, "Start Game");
+        var ai = GameObject.Find("AI").GetComponent<AI>();
+        // Each wave adds to its lane's totals, which make that lane score lower next time: in the long run
+        // every one of the seven small waves goes on both lanes.
+        var waves = Enumerable.Range(0, 300).Select(_ => ai.makeChoice(1)).Select(c => c[0] + "/" + c[1]).ToArray();
+        Assert.Equal(14, waves.Skip(200).Distinct().Count());
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]
