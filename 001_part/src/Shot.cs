@@ -64,7 +64,7 @@ public class Shot : MonoBehaviour {
 				if (!RuntimeServices.EqualityOperator(this.targetObj, null)) target = UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(this.targetObj, "rigidbody"), "position");
 			} else target = this.towerTarget;
 			// The shot is removed on arrival or when the first target is gone; a vanished target
-			// means no hit is applied.
+			// means no hit is applied to it.
 			if (RuntimeServices.EqualityOperator(this.targetObj, null) || Vector3.Distance(this.transform.position, (Vector3) target) < 1) {
 				if (!RuntimeServices.EqualityOperator(this.targetObj, null) && Vector3.Distance(this.transform.position, (Vector3) target) < 1) {
 					if (RuntimeServices.EqualityOperator(this.shotType, 0)) UnityRuntimeServices.Invoke((this.targetObj as GameObject).GetComponent("Minion"), "minionHit", new object[] {this.minionAttr, this.poison}, typeof(MonoBehaviour));
@@ -74,7 +74,7 @@ public class Shot : MonoBehaviour {
 						// The first target gets special -1 and the second 0, which separates them
 						// inside towerHit.
 						UnityRuntimeServices.Invoke((this.targetObj as GameObject).GetComponent("Minion"), "towerHit", new object[] {this.towerAttr, -1}, typeof(MonoBehaviour));
-						UnityRuntimeServices.Invoke((this.targetObj2 as GameObject).GetComponent("Minion"), "towerHit", new object[] {this.towerAttr, 0}, typeof(MonoBehaviour));
+						if (!RuntimeServices.EqualityOperator(this.targetObj2, null)) UnityRuntimeServices.Invoke((this.targetObj2 as GameObject).GetComponent("Minion"), "towerHit", new object[] {this.towerAttr, 0}, typeof(MonoBehaviour));
 					}
 				}
 				Destroy(this.gameObject);
