@@ -498,17 +498,22 @@ public class Menu : MonoBehaviour {
 					// When chObj.filterNATHosts is set, hosts that use NAT are skipped.
 					if (!chObj.filterNATHosts || !hosts[i].useNat) {
 						// Splits the comment built in CreateGameWindow: [0] guest flag, [1] nick,
-						// [2] passes, [3] minutes, [4] ranked flag.
+						// [2] passes, [3] minutes, [4] ranked flag. A nick may hold colons itself,
+						// so the last three fields are counted from the end.
 						string[] hostInfo = hosts[i].comment.ToString().Split(':');
+						if (hostInfo.Length > 5) hostInfo = new string[] {hostInfo[0], String.Join(":", hostInfo, 1, hostInfo.Length - 4), hostInfo[hostInfo.Length - 3], hostInfo[hostInfo.Length - 2], hostInfo[hostInfo.Length - 1]};
+						int guestFlag, rankedFlag;
+						// A host of the same type whose comment is not in this form is not listed.
+						if (hostInfo.Length < 5 || !int.TryParse(hostInfo[0], out guestFlag) || !int.TryParse(hostInfo[4], out rankedFlag)) continue;
 						
 						string isGuestString = String.Empty;
-						if (int.Parse(hostInfo[0]) == 1) isGuestString = " (guest)";
+						if (guestFlag == 1) isGuestString = " (guest)";
 						
 						string isRankedString = "Ranked";
-						if (int.Parse(hostInfo[4]) == 0) isRankedString = "Not Ranked";
+						if (rankedFlag == 0) isRankedString = "Not Ranked";
 						
 						// Guests see only unranked games; other players see all.
-						if (!chObj.isGuest || (chObj.isGuest && int.Parse(hostInfo[4]) == 0)) {
+						if (!chObj.isGuest || (chObj.isGuest && rankedFlag == 0)) {
 							// The shown limit is the larger of playerLimit and connectedPlayers,
 							// so the count never reads as more than full, e.g. 3/2 shows as 3/3.
 							string playerLimit = "Players: " + hosts[i].connectedPlayers + "/" + ((hosts[i].playerLimit >= hosts[i].connectedPlayers) ? hosts[i].playerLimit : hosts[i].connectedPlayers);

@@ -365,11 +365,16 @@ public class MultiplayerTests
         s.Client.Run(Ann);
         OpenMultiplayer(s.Host);
         s.Host.Run("click Start Server", "waitfor Waiting for second player... 1");
+        // Another program listed under the same type, with a comment not in the game's form, is left out.
+        var other = Path.Combine(s.Folder, "host-other.json");
+        File.WriteAllText(other, File.ReadAllText(Directory.GetFiles(s.Folder, "host-*.json").Single()).Replace("0:Bob:10:10:1", "1.0").Replace("Test Game", "Other Game"));
         OpenMultiplayer(s.Client);
         s.Client.Run("click Refresh", "frames 1");
         var screen = s.Client.Screen;
         foreach (var text in new[] { "Players: 1/2", "Test Game", "Host: Bob", "Passes: 10, Minutes: 10", "Label \"Ranked\"", "Button \"Connect\"" })
             Shows(screen, text);
+        Lacks(screen, "Other Game");
+        File.Delete(other);
         s.Client.Run("click 3 lanes", "frames 2");
         Shows(s.Client.Screen, "There are currently no games available.");
         s.Client.Run("click 2 lanes", "frames 2", "click Connect");
