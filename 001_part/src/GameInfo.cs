@@ -123,13 +123,13 @@ public class GameInfo : MonoBehaviour
             }, typeof(MonoBehaviour));
             string unit = "seconds";
             // Over a minute the value becomes whole minutes rounded up: 125 s gives 2+1 = 3
-            // minutes. This rewrites the shared time field, which OnGUI recomputes before its next
-            // use.
+            // minutes and 120 s gives 1+1 = 2. This rewrites the shared time field, which OnGUI
+            // recomputes before its next use.
             if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", this.time, 60)))
             {
                 this.time = RuntimeServices.InvokeBinaryOperator("op_Addition", RuntimeServices.Invoke(typeof(UnityBuiltins), "parseInt", new object[]
                 {
-                    RuntimeServices.InvokeBinaryOperator("op_Division", this.time, 60f)
+                    RuntimeServices.InvokeBinaryOperator("op_Division", RuntimeServices.InvokeBinaryOperator("op_Subtraction", this.time, 1), 60f)
                 }), 1);
                 unit = "minutes";
                 if (RuntimeServices.EqualityOperator(this.time, 1))

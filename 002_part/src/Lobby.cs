@@ -99,9 +99,10 @@ public class Lobby : MonoBehaviour
         if (Network.isServer){ //for hosts
             if (Network.connections.Length > 0){ //only if the 2nd player is present
                 if (GUI.Button (new Rect (lobbyRect.width/2-100, 60, 200, 30), "Kick Out Opponent")){ //kick him out
-                    // opponentNetworkPlayer is filled in by setOpponentNick. It is cleared right
-                    // after the kick, together with the shown name.
-                    Network.CloseConnection((NetworkPlayer)opponentNetworkPlayer, true);
+                    // opponentNetworkPlayer is filled in by setOpponentNick; before that the only
+                    // connection is the opponent's. It is cleared right after the kick, together
+                    // with the shown name.
+                    Network.CloseConnection(opponentNetworkPlayer != null ? (NetworkPlayer)opponentNetworkPlayer : Network.connections[0], true);
                     opponentName = "None";
                     opponentNetworkPlayer = null;
                 }

@@ -213,6 +213,7 @@ public class TowerSpawn : MonoBehaviour
 			
 			if(showTowerIndicator && towerId == i)
 			{
+				GUI.enabled = true;
 				if(GUI.Button(new Rect(towerRectX,towerRectY,60,60),"Cancel") || towersKeys[i]){
 					towersKeys[i] = false;
 					showTowerIndicator = false;
