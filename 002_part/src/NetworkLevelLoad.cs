@@ -75,16 +75,23 @@ public class NetworkLevelLoad : MonoBehaviour
 		networkView.RPC("LoadLevel", RPCMode.All, gameLevel, lastLevelPrefix + 1, 2);
 	}
 	
+	// The new buffered load replaces the earlier ones, so a client joining later replays only it.
 	public void endGame()
 	{
 		if(inGame)
-		networkView.RPC("LoadLevel", RPCMode.AllBuffered, lobbyLevel, lastLevelPrefix + 1, 1);
+		{
+			Network.RemoveRPCs(networkView.viewID);
+			networkView.RPC("LoadLevel", RPCMode.AllBuffered, lobbyLevel, lastLevelPrefix + 1, 1);
+		}
 	}
 	
 	public void disconnected()
 	{
 		if(inGame)
-		networkView.RPC("LoadLevel", RPCMode.AllBuffered, lobbyLevel, lastLevelPrefix + 1, 3);
+		{
+			Network.RemoveRPCs(networkView.viewID);
+			networkView.RPC("LoadLevel", RPCMode.AllBuffered, lobbyLevel, lastLevelPrefix + 1, 3);
+		}
 	}
 	
 	public void startTraining()

@@ -47,6 +47,9 @@ namespace UnityEngine
         public override string ToString() => id.ToString();
     }
 
+    /// <summary>A network view's id: the view's key.</summary>
+    public struct NetworkViewID { internal string key; }
+
     /// <summary>
     /// A scene view is known by its object's name; a network-instantiated one by "#owner.counter"
     /// (set before the clone's Awake, with isMine).
@@ -61,6 +64,7 @@ namespace UnityEngine
         public bool isMine => mine;
         public NetworkPlayer owner => new NetworkPlayer(viewId == null ? 0 : ownerId);
         internal string Key => viewId ?? gameObject.name;
+        public NetworkViewID viewID => new NetworkViewID { key = Key };
 
         public void RPC(string name, RPCMode mode, params object[] args) => Network.Rpc(this, name, mode, args ?? new object[0]);
     }
@@ -401,6 +405,8 @@ namespace UnityEngine
         {
             lock (sync) buffer.RemoveAll(b => b.Owner == player.id);
         }
+
+        public static void RemoveRPCs(NetworkViewID viewID) => Unbuffer(viewID.key);
 
         public static void DestroyPlayerObjects(NetworkPlayer player)
         {
