@@ -39,40 +39,36 @@ public class Buttons : MonoBehaviour
         this.buttonTower = new UnityScript.Lang.Array();
         RuntimeServices.SetProperty(this.buttonTower, "length", this.numberOfTowers);
         object i;
-        System.Collections.IEnumerator iterator = UnityRuntimeServices.GetEnumerator(this.buttonTower);
-        bool flag = false;
+        System.Collections.IEnumerator towerIterator = UnityRuntimeServices.GetEnumerator(this.buttonTower);
         // The loop reads each slot and hands a true flag back to UnityRuntimeServices.Update; the
         // arrays are freshly sized here, so their slots are empty.
-        for (; iterator.MoveNext(); flag = true , UnityRuntimeServices.Update(iterator, flag))
+        for (; towerIterator.MoveNext(); UnityRuntimeServices.Update(towerIterator, true))
         {
-            i = iterator.Current;
+            i = towerIterator.Current;
         }
         this.buttonMinion = new UnityScript.Lang.Array();
         RuntimeServices.SetProperty(this.buttonMinion, "length", this.numberOfMinions);
         object j;
-        System.Collections.IEnumerator iterator18 = UnityRuntimeServices.GetEnumerator(this.buttonMinion);
-        bool flag19 = false;
-        for (; iterator18.MoveNext(); flag19 = true , UnityRuntimeServices.Update(iterator18, flag19))
+        System.Collections.IEnumerator minionIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinion);
+        for (; minionIterator.MoveNext(); UnityRuntimeServices.Update(minionIterator, true))
         {
-            j = iterator18.Current;
+            j = minionIterator.Current;
         }
         this.buttonMinionSpawn = new UnityScript.Lang.Array();
         RuntimeServices.SetProperty(this.buttonMinionSpawn, "length", this.numberOfMinions);
         object k;
-        System.Collections.IEnumerator iterator28 = UnityRuntimeServices.GetEnumerator(this.buttonMinionSpawn);
-        bool flag29 = false;
-        for (; iterator28.MoveNext(); flag29 = true , UnityRuntimeServices.Update(iterator28, flag29))
+        System.Collections.IEnumerator spawnIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinionSpawn);
+        for (; spawnIterator.MoveNext(); UnityRuntimeServices.Update(spawnIterator, true))
         {
-            k = iterator28.Current;
+            k = spawnIterator.Current;
         }
         this.buttonMinionUpgrade = new UnityScript.Lang.Array();
         RuntimeServices.SetProperty(this.buttonMinionUpgrade, "length", this.numberOfMinions);
         object o;
-        System.Collections.IEnumerator iterator40 = UnityRuntimeServices.GetEnumerator(this.buttonMinionUpgrade);
-        bool flag41 = false;
-        for (; iterator40.MoveNext(); flag41 = true , UnityRuntimeServices.Update(iterator40, flag41))
+        System.Collections.IEnumerator upgradeIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinionUpgrade);
+        for (; upgradeIterator.MoveNext(); UnityRuntimeServices.Update(upgradeIterator, true))
         {
-            o = iterator40.Current;
+            o = upgradeIterator.Current;
         }
         // Starts with minion mode on; GameInfo turns it off through disableAll while a level 5
         // player is not ready.
@@ -87,32 +83,28 @@ public class Buttons : MonoBehaviour
     {
         object i;
         // Relies on Awake having built the arrays; a call before Awake enumerates a null field.
-        System.Collections.IEnumerator iterator = UnityRuntimeServices.GetEnumerator(this.buttonTower);
-        bool flag = false;
-        for (; iterator.MoveNext(); flag = false , UnityRuntimeServices.Update(iterator, flag))
+        System.Collections.IEnumerator towerIterator = UnityRuntimeServices.GetEnumerator(this.buttonTower);
+        for (; towerIterator.MoveNext(); UnityRuntimeServices.Update(towerIterator, false))
         {
-            i = iterator.Current;
+            i = towerIterator.Current;
         }
         object j;
-        System.Collections.IEnumerator iterator16 = UnityRuntimeServices.GetEnumerator(this.buttonMinion);
-        bool flag17 = false;
-        for (; iterator16.MoveNext(); flag17 = false , UnityRuntimeServices.Update(iterator16, flag17))
+        System.Collections.IEnumerator minionIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinion);
+        for (; minionIterator.MoveNext(); UnityRuntimeServices.Update(minionIterator, false))
         {
-            j = iterator16.Current;
+            j = minionIterator.Current;
         }
         object k;
-        System.Collections.IEnumerator iterator26 = UnityRuntimeServices.GetEnumerator(this.buttonMinionSpawn);
-        bool flag27 = false;
-        for (; iterator26.MoveNext(); flag27 = false , UnityRuntimeServices.Update(iterator26, flag27))
+        System.Collections.IEnumerator spawnIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinionSpawn);
+        for (; spawnIterator.MoveNext(); UnityRuntimeServices.Update(spawnIterator, false))
         {
-            k = iterator26.Current;
+            k = spawnIterator.Current;
         }
         object o;
-        System.Collections.IEnumerator iterator37 = UnityRuntimeServices.GetEnumerator(this.buttonMinionUpgrade);
-        bool flag38 = false;
-        for (; iterator37.MoveNext(); flag38 = false , UnityRuntimeServices.Update(iterator37, flag38))
+        System.Collections.IEnumerator upgradeIterator = UnityRuntimeServices.GetEnumerator(this.buttonMinionUpgrade);
+        for (; upgradeIterator.MoveNext(); UnityRuntimeServices.Update(upgradeIterator, false))
         {
-            o = iterator37.Current;
+            o = upgradeIterator.Current;
         }
         this.minionMode = false;
     }
