@@ -143,28 +143,28 @@ public class MinionSpawn : MonoBehaviour
         // Displays available minions and the current minion's training status
         if (cameraMinionMode.minionMode != 2)
         {
-            int tempLane = tLane;
-            int tempLane2 = mLane;
-            int tempLane3 = bLane;
+            int topLaneCount = tLane;
+            int middleLaneCount = mLane;
+            int bottomLaneCount = bLane;
 
-            int laneNo = 0;
-            int laneNo2 = 2;
+            int topLaneNo = 0;
+            int bottomLaneNo = 2;
 
             // Player 2 sees the field mirrored, so the top and bottom lane counters and lane
             // numbers are swapped to keep each on-screen group tied to the matching lane.
             if (playerId == 2)
             {
-                tempLane = bLane;
-                tempLane3 = tLane;
-                laneNo = 2;
-                laneNo2 = 0;
+                topLaneCount = bLane;
+                bottomLaneCount = tLane;
+                topLaneNo = 2;
+                bottomLaneNo = 0;
             }
 
             // With two lanes only the outer lanes (0 and 2) get button groups; otherwise a third
             // group sends to the middle lane 1, which is never mirrored.
             if (terrainInfo.lines == 2)
             {
-                GUI.Box(new Rect(20, 200, 58, 17), tempLane + "/" + this.maxMinionsOnLane);
+                GUI.Box(new Rect(20, 200, 58, 17), topLaneCount + "/" + this.maxMinionsOnLane);
 
                 xAxis = 20;
                 yAxis = 140;
@@ -175,9 +175,9 @@ public class MinionSpawn : MonoBehaviour
 
                     // A lane that already holds maxMinionsOnLane of this player's minions disables
                     // every spawn button for it.
-                    if (tempLane >= maxMinionsOnLane) GUI.enabled = false;
+                    if (topLaneCount >= maxMinionsOnLane) GUI.enabled = false;
 
-                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, laneNo);
+                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, topLaneNo);
 
                     GUI.enabled = true;
 
@@ -194,7 +194,7 @@ public class MinionSpawn : MonoBehaviour
                 }
 
 
-                GUI.Box(new Rect(100, 320, 58, 17), tempLane3 + "/" + this.maxMinionsOnLane);
+                GUI.Box(new Rect(100, 320, 58, 17), bottomLaneCount + "/" + this.maxMinionsOnLane);
 
                 xAxis = 100;
                 yAxis = 340;
@@ -203,9 +203,9 @@ public class MinionSpawn : MonoBehaviour
                 {
                     GUI.enabled = buttons.buttonMinionSpawn[i];
 
-                    if (tempLane3 >= maxMinionsOnLane) GUI.enabled = false;
+                    if (bottomLaneCount >= maxMinionsOnLane) GUI.enabled = false;
 
-                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, laneNo2);
+                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, bottomLaneNo);
 
                     GUI.enabled = true;
 
@@ -221,7 +221,7 @@ public class MinionSpawn : MonoBehaviour
             }
             else
             {
-                GUI.Box(new Rect(20, 200, 58, 17), tempLane + "/" + this.maxMinionsOnLane);
+                GUI.Box(new Rect(20, 200, 58, 17), topLaneCount + "/" + this.maxMinionsOnLane);
 
                 xAxis = 20;
                 yAxis = 140;
@@ -230,9 +230,9 @@ public class MinionSpawn : MonoBehaviour
                 {
                     GUI.enabled = buttons.buttonMinionSpawn[i];
 
-                    if (tempLane >= maxMinionsOnLane) GUI.enabled = false;
+                    if (topLaneCount >= maxMinionsOnLane) GUI.enabled = false;
 
-                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, laneNo);
+                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, topLaneNo);
 
                     GUI.enabled = true;
 
@@ -247,7 +247,7 @@ public class MinionSpawn : MonoBehaviour
                 }
 
 
-                GUI.Box(new Rect(80, 320, 58, 17), tempLane2 + "/" + this.maxMinionsOnLane);
+                GUI.Box(new Rect(80, 320, 58, 17), middleLaneCount + "/" + this.maxMinionsOnLane);
 
                 xAxis = 80;
                 yAxis = 260;
@@ -256,7 +256,7 @@ public class MinionSpawn : MonoBehaviour
                 {
                     GUI.enabled = buttons.buttonMinionSpawn[i];
 
-                    if (tempLane2 >= maxMinionsOnLane) GUI.enabled = false;
+                    if (middleLaneCount >= maxMinionsOnLane) GUI.enabled = false;
 
                     if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, 1);
 
@@ -273,7 +273,7 @@ public class MinionSpawn : MonoBehaviour
                 }
 
 
-                GUI.Box(new Rect(120, 420, 58, 17), tempLane3 + "/" + this.maxMinionsOnLane);
+                GUI.Box(new Rect(120, 420, 58, 17), bottomLaneCount + "/" + this.maxMinionsOnLane);
 
                 xAxis = 120;
                 yAxis = 360;
@@ -282,9 +282,9 @@ public class MinionSpawn : MonoBehaviour
                 {
                     GUI.enabled = buttons.buttonMinionSpawn[i];
 
-                    if (tempLane3 >= maxMinionsOnLane) GUI.enabled = false;
+                    if (bottomLaneCount >= maxMinionsOnLane) GUI.enabled = false;
 
-                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, laneNo2);
+                    if (GUI.Button(new Rect(xAxis, yAxis, 28, 28), minionTypes.minions[i].minionTexture, myStyle)) SpawnMinion(i, bottomLaneNo);
 
                     GUI.enabled = true;
 
