@@ -83,7 +83,7 @@ public class Minion : MonoBehaviour
             object minionTypes = GameObject.Find("Minion Spawn").GetComponent("MinionTypes");
             // initializes every minion counter with 0 on game start
             // gets call again from within this block after one of the enemys minions has killed your's
-            if (Runtime.RuntimeServices.ToBool(enemyMinionsCounter.length == 0) || Runtime.RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(playerInfo, "resetEnemyMinionsCounter")))
+            if (enemyMinionsCounter.length == 0 || Runtime.RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(playerInfo, "resetEnemyMinionsCounter")))
             {
                 enemyMinionsCounter = new UnityScript.Lang.Array();
                 enemyMinionsCounter.length = Runtime.RuntimeServices.UnboxInt32(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(minionTypes, "enemyMinions"), "length"));
@@ -103,12 +103,10 @@ public class Minion : MonoBehaviour
             if (Runtime.RuntimeServices.ToBool(Runtime.RuntimeServices.InvokeBinaryOperator("op_GreaterThan", enemyMinionsCounter[Runtime.RuntimeServices.UnboxInt32(minionAttrId)], 0)) && Runtime.RuntimeServices.EqualityOperator(Runtime.RuntimeServices.InvokeBinaryOperator("op_Modulus", enemyMinionsCounter[Runtime.RuntimeServices.UnboxInt32(minionAttrId)], upgradeFrequency), 0))
             {
                 // Each of the four enemy type entries gets upgrade with this minion's type id.
-                object minionType = Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {0});
-                object tempId = this.minionAttrId;
-                UnityRuntimeServices.Invoke(minionType, "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {1}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {2}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {3}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
+                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {0}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {1}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {2}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+                UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {3}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
             }
 
             // The copy is taken after any upgrade, so this minion already gets the raised stats.
@@ -144,7 +142,7 @@ public class Minion : MonoBehaviour
         object minionTypes = GameObject.Find("Minion Spawn").GetComponent("MinionTypes");
         // initializes every minion counter with 0 on game start
         // gets call again from within this block after one of the enemys minions has killed your's
-        if (Runtime.RuntimeServices.ToBool(enemyMinionsCounter.length == 0) || Runtime.RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(playerInfo, "resetEnemyMinionsCounter")))
+        if (enemyMinionsCounter.length == 0 || Runtime.RuntimeServices.ToBool(UnityRuntimeServices.GetProperty(playerInfo, "resetEnemyMinionsCounter")))
         {
             enemyMinionsCounter = new UnityScript.Lang.Array();
             enemyMinionsCounter.length = Runtime.RuntimeServices.UnboxInt32(UnityRuntimeServices.GetProperty(UnityRuntimeServices.GetProperty(minionTypes, "enemyMinions"), "length"));
@@ -156,12 +154,10 @@ public class Minion : MonoBehaviour
         // upgrading happens in the MinionType script depending on upgradeFrequency in MinionSpawn
         if (Runtime.RuntimeServices.ToBool(Runtime.RuntimeServices.InvokeBinaryOperator("op_GreaterThan", enemyMinionsCounter[Runtime.RuntimeServices.UnboxInt32(minionAttrId)], 0)) && Runtime.RuntimeServices.EqualityOperator(Runtime.RuntimeServices.InvokeBinaryOperator("op_Modulus", enemyMinionsCounter[Runtime.RuntimeServices.UnboxInt32(minionAttrId)], upgradeFrequency), 0))
         {
-            object minionType = Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {0});
-            object tempId = this.minionAttrId;
-            UnityRuntimeServices.Invoke(minionType, "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {1}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {2}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
-            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {3}), "upgrade", new object[] { tempId }, typeof(MonoBehaviour));
+            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {0}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {1}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {2}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
+            UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] {3}), "upgrade", new object[] { this.minionAttrId }, typeof(MonoBehaviour));
         }
 
         this.minionAttr = (MinionAttributes) Runtime.RuntimeServices.Coerce(UnityRuntimeServices.Invoke(Runtime.RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[]{maId}), "getCopy", new object[]{}, typeof(MonoBehaviour)), typeof(MinionAttributes));
@@ -216,14 +212,13 @@ public class Minion : MonoBehaviour
                     {
                         // Ranged minions with no contact enemy search the minion layer within
                         // shotRange.
-                        Collider[] temp = Physics.OverlapSphere(this.transform.position, this.minionAttr.shotRange, this.minionLayerMask);
-                        if (temp.Length > 0)
+                        Collider[] collidersInRange = Physics.OverlapSphere(this.transform.position, this.minionAttr.shotRange, this.minionLayerMask);
+                        if (collidersInRange.Length > 0)
                         {
                             object dude = null;
-                            Collider[] unityCasts = temp;
-                            for (int r = 0; r < unityCasts.Length; r++)
+                            for (int r = 0; r < collidersInRange.Length; r++)
                             {
-                                var currentDude = unityCasts[r];
+                                var currentDude = collidersInRange[r];
                                 // This keeps the enemy on the same lane with the smallest
                                 // minionId, the oldest one spawned, as the target.
                                 if (currentDude.tag == "Minion" && !Runtime.RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(currentDude.GetComponent("Minion"), "playerId"), this.playerId) && Runtime.RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(currentDude.GetComponent("Minion"), "lineNo"), this.lineNo) && (Runtime.RuntimeServices.EqualityOperator(dude, null) || Runtime.RuntimeServices.ToBool(Runtime.RuntimeServices.InvokeBinaryOperator("op_GreaterThan", UnityRuntimeServices.GetProperty(Runtime.RuntimeServices.Invoke(dude, "GetComponent", new object[]{"Minion"}), "minionId"), UnityRuntimeServices.GetProperty(currentDude.GetComponent("Minion"), "minionId")))))
@@ -452,7 +447,7 @@ public class Minion : MonoBehaviour
             // p is the attacker's own poison and lowers its output by p percent. For example,
             // power 20, p 25 and armor 50 give 15 - 10 = 5. A hit always deals at least 1.
             float damage = enemyAttr.shotPower * ((100 - p) / 100) - enemyAttr.shotPower * damageReducedByArmor;
-            if (!(Runtime.RuntimeServices.ToBool(damage > 0)))
+            if (!(damage > 0))
             {
                 damage = 1;
             }
