@@ -111,7 +111,7 @@ public class AI : MonoBehaviour
 		// own marker set.
 		GameObject[] markers = OrderMarkersByName(RuntimeServices.InvokeBinaryOperator("op_Addition", "Marker", UnityRuntimeServices.GetProperty(chObj, "terrainType")));
 		bool result;
-		if (Extensions.get_length((System.Array)markers) == 0 || RuntimeServices.EqualityOperator(minionTypes, null) || RuntimeServices.EqualityOperator(towerTypes, null))
+		if (Extensions.get_length(markers) == 0 || RuntimeServices.EqualityOperator(minionTypes, null) || RuntimeServices.EqualityOperator(towerTypes, null))
 		{
 			result = false;
 		}
@@ -604,8 +604,7 @@ public class AI : MonoBehaviour
 		object powerWeight = null;
 		int choiceIndex = 0;
 		int lineIndex = 0;
-		object choices = null;
-		choices = ((choiceType != 2) ? secondChoices : MainChoices);
+		object choices = ((choiceType != 2) ? secondChoices : MainChoices);
 		IEnumerator lineEnumerator = UnityRuntimeServices.GetEnumerator(linesValues);
 		while (lineEnumerator.MoveNext())
 		{
@@ -778,8 +777,7 @@ public class AI : MonoBehaviour
 	/// </summary>
 	public virtual void SendWave(int choice, int line, int waveSize)
 	{
-		object pair = null;
-		pair = ((waveSize != 2) ? RuntimeServices.GetSlice(this, "secondChoices", new object[] { choice }) : RuntimeServices.GetSlice(this, "MainChoices", new object[] { choice }));
+		object pair = ((waveSize != 2) ? RuntimeServices.GetSlice(this, "secondChoices", new object[] { choice }) : RuntimeServices.GetSlice(this, "MainChoices", new object[] { choice }));
 		// When the second minion type is 3, the two types are spawned alternately. Otherwise all
 		// of the first type spawn before all of the second.
 		if (RuntimeServices.EqualityOperator(RuntimeServices.GetSlice(pair, string.Empty, new object[] { 1 }), 3))
@@ -1049,14 +1047,13 @@ public class AI : MonoBehaviour
 	/// </summary>
 	public virtual GameObject[] OrderMarkersByName(object tag)
 	{
-		GameObject[] markers = null;
 		UnityScript.Lang.Array names = new UnityScript.Lang.Array();
 		UnityScript.Lang.Array ordered = new UnityScript.Lang.Array();
-		markers = GameObject.FindGameObjectsWithTag((string)RuntimeServices.Coerce(tag, typeof(string)));
+		GameObject[] markers = GameObject.FindGameObjectsWithTag((string)RuntimeServices.Coerce(tag, typeof(string)));
 		for (int i = 0; i < markers.Length; i = checked(i + 1))
 		{
 			GameObject marker = markers[i];
-			names.Push(((UnityEngine.Object)marker).name);
+			names.Push(marker.name);
 		}
 		names.Sort();
 		string previous = null;
@@ -1073,7 +1070,7 @@ public class AI : MonoBehaviour
 			for (int j = 0; j < markers.Length; j = checked(j + 1))
 			{
 				GameObject marker = markers[j];
-				if (((UnityEngine.Object)marker).name == text)
+				if (marker.name == text)
 				{
 					ordered.Push(marker);
 				}
