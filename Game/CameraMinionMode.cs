@@ -118,8 +118,7 @@ public class CameraMinionMode : MonoBehaviour
         // height lags on its own damping.
         this.transform.position -= currentRotation * Vector3.forward * this.distance;
         Vector3 position = this.transform.position;
-        float y = currentHeight;
-        position.y = y;
+        position.y = currentHeight;
         this.transform.position = position;
         this.transform.LookAt(this.target);
     }
