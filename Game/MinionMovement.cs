@@ -94,18 +94,16 @@ public class MinionMovement : UnityEngine.MonoBehaviour
             {
                 if (Boo.Lang.Runtime.RuntimeServices.EqualityOperator(UnityScript.Lang.UnityRuntimeServices.GetProperty(minionComponent, "playerId"), 1))
                 {
-                    float yAngle = 0.7f;
                     UnityEngine.Quaternion rotation = transform.rotation;
                     // Sets the raw y component of the quaternion without normalizing it, so the
                     // result is not a true rotation about the y axis.
-                    rotation.y = yAngle;
+                    rotation.y = 0.7f;
                     transform.rotation = rotation;
                 }
                 else
                 {
-                    float yAngle = -0.7f;
                     UnityEngine.Quaternion rotation = transform.rotation;
-                    rotation.y = yAngle;
+                    rotation.y = -0.7f;
                     transform.rotation = rotation;
                 }
             }
@@ -124,10 +122,9 @@ public class MinionMovement : UnityEngine.MonoBehaviour
     /// </summary>
     public virtual UnityEngine.GameObject[] OrderWaypointsByName(object tag)
     {
-        UnityEngine.GameObject[] waypoints = default(UnityEngine.GameObject[]);
         UnityScript.Lang.Array waypointNames = new UnityScript.Lang.Array();
         UnityScript.Lang.Array orderedwaypoints = new UnityScript.Lang.Array();
-        waypoints = UnityEngine.GameObject.FindGameObjectsWithTag((string)Boo.Lang.Runtime.RuntimeServices.Coerce(tag, typeof(string)));
+        UnityEngine.GameObject[] waypoints = UnityEngine.GameObject.FindGameObjectsWithTag((string)Boo.Lang.Runtime.RuntimeServices.Coerce(tag, typeof(string)));
         foreach (UnityEngine.GameObject waypoint in waypoints)
         {
             waypointNames.Push(waypoint.name);
