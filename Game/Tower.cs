@@ -42,7 +42,7 @@ public class Tower : MonoBehaviour {
 	[RPC]
 	public void initializeTower(int taId) {
 		TowerTypes towerTypes = GameObject.Find("Tower Spawn").GetComponent<TowerTypes>();
-		if (taId < 0 || taId >= ((System.Collections.ICollection)towerTypes.towers).Count)
+		if (taId < 0 || taId >= towerTypes.towers.Count)
 			return;
 		if (playerInfo.towerResetStatic) {
 			tId = 1;
@@ -91,8 +91,7 @@ public class Tower : MonoBehaviour {
 		//Color
 		trObj.renderer.material.color = Color.blue;
 		//Size
-		float z;
-		z = towerAttr.shotRange / 5 + 1;
+		float z = towerAttr.shotRange / 5 + 1;
 		trObj.transform.localScale = new Vector3(z, 1, z);
 		//Position
 		trObj.transform.position = new Vector3(transform.position.x, 10.1f, transform.position.z);
