@@ -62,7 +62,7 @@ public class Menu : MonoBehaviour {
 	private Rect singlePlayerRect = new Rect(150, 160, 500, 280);
 	private Rect trainingRect = new Rect(150, 160, 500, 280);
 	private Rect tutorialRect = new Rect(150, 160, 500, 280);
-	private Rect hanbookRect = new Rect(150, 160, 500, 280);
+	private Rect handbookRect = new Rect(150, 160, 500, 280);
 	private Rect aboutRect = new Rect(150, 125, 500, 350);
 	
 	/// <summary>
@@ -284,7 +284,7 @@ public class Menu : MonoBehaviour {
 				else if (chObj.activeWindow == 5) {
 					// The title repeats the page counter from the footer, with handbookText.length
 					// as the total.
-					hanbookRect = GUI.Window(0, hanbookRect, HandbookWindow, "Summoner's Handbook - Page " + (handbookPage + 1) + "/" + (handbookText.length).ToString());
+					handbookRect = GUI.Window(0, handbookRect, HandbookWindow, "Summoner's Handbook - Page " + (handbookPage + 1) + "/" + (handbookText.length).ToString());
 				}
 				else if (chObj.activeWindow == 6) {
 					singlePlayerRect = GUI.Window(0, singlePlayerRect, SinglePlayerWindow, "Single Player");
@@ -759,20 +759,20 @@ public class Menu : MonoBehaviour {
 			GUI.skin.label.alignment = TextAnchor.UpperLeft;
 		}
 		
-		if (GUI.Button(new Rect(hanbookRect.width - 150, hanbookRect.height - 50, 30, 30), "<")) {
+		if (GUI.Button(new Rect(handbookRect.width - 150, handbookRect.height - 50, 30, 30), "<")) {
 			if (handbookPage == 0) handbookPage = handbookText.length - 1;
 			else handbookPage--;
 		}
 		GUI.skin.label.alignment = TextAnchor.MiddleCenter;
-		GUI.Label(new Rect(hanbookRect.width - 120, hanbookRect.height - 50, 60, 30), (handbookPage + 1) + "/" + handbookText.length);
+		GUI.Label(new Rect(handbookRect.width - 120, handbookRect.height - 50, 60, 30), (handbookPage + 1) + "/" + handbookText.length);
 		GUI.skin.label.alignment = TextAnchor.UpperLeft;
-		if (GUI.Button(new Rect(hanbookRect.width - 60, hanbookRect.height - 50, 30, 30), ">")) {
+		if (GUI.Button(new Rect(handbookRect.width - 60, handbookRect.height - 50, 30, 30), ">")) {
 			if (handbookPage == handbookText.length - 1) handbookPage = 0;
 			else handbookPage++;
 		}
 		
 		// Returns to the tutorial screen (3), the only place that opens the handbook.
-		if (GUI.Button(new Rect(30, hanbookRect.height - 50, 150, 30), "Go Back")) chObj.activeWindow = 3;
+		if (GUI.Button(new Rect(30, handbookRect.height - 50, 150, 30), "Go Back")) chObj.activeWindow = 3;
 	}
 	
 	/// <summary>
