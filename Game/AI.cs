@@ -57,7 +57,7 @@ public class AI : MonoBehaviour
 
 	private int towerCounter;
 
-	private object difficulty;
+	private object spawnDelay;
 
 	private bool initialized;
 
@@ -86,17 +86,17 @@ public class AI : MonoBehaviour
 		// This value is added to spawn intervals.
 		if (RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(chObj, "difficulty"), 0))
 		{
-			difficulty = 20;
+			spawnDelay = 20;
 		}
 		else
 		{
 			if (RuntimeServices.EqualityOperator(UnityRuntimeServices.GetProperty(chObj, "difficulty"), 1))
 			{
-				difficulty = 10;
+				spawnDelay = 10;
 			}
 			else
 			{
-				difficulty = 0;
+				spawnDelay = 0;
 			}
 		}
 		if (GameObject.Find("Minion Spawn") != null)
@@ -204,8 +204,8 @@ public class AI : MonoBehaviour
 			else
 			{
 				// The interval is the slower createTime of the pair plus a delay. The first
-				// interval uses +2; later ones add difficulty (20, 10 or 0). For example,
-				// createTimes of 3 and 4 with difficulty 10 give 14 seconds.
+				// interval uses +2; later ones add spawnDelay (20, 10 or 0). For example,
+				// createTimes of 3 and 4 with spawnDelay 10 give 14 seconds.
 				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), 2);
 				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), 2);
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", firstTime, secondTime)))
@@ -233,8 +233,8 @@ public class AI : MonoBehaviour
 			}
 			else
 			{
-				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), difficulty);
-				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), difficulty);
+				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), spawnDelay);
+				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "MainChoices", new object[] { RuntimeServices.GetSlice(this, "mch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), spawnDelay);
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", firstTime, secondTime)))
 				{
 					mainSpawn = RuntimeServices.UnboxSingle(firstTime);
@@ -283,8 +283,8 @@ public class AI : MonoBehaviour
 			}
 			else
 			{
-				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "sch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), difficulty);
-				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "sch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), difficulty);
+				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "sch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), spawnDelay);
+				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "sch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), spawnDelay);
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", firstTime, secondTime)))
 				{
 					secondSpawn = RuntimeServices.UnboxSingle(firstTime);
@@ -331,8 +331,8 @@ public class AI : MonoBehaviour
 			}
 			else
 			{
-				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "tch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), difficulty);
-				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "tch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), difficulty);
+				object firstTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "tch", new object[] { 0 }) }), string.Empty, new object[] { 0 }) }), "createTime"), spawnDelay);
+				object secondTime = RuntimeServices.InvokeBinaryOperator("op_Addition", UnityRuntimeServices.GetProperty(RuntimeServices.GetSlice(minionTypes, "enemyMinions", new object[] { RuntimeServices.GetSlice(RuntimeServices.GetSlice(this, "secondChoices", new object[] { RuntimeServices.GetSlice(this, "tch", new object[] { 0 }) }), string.Empty, new object[] { 1 }) }), "createTime"), spawnDelay);
 				if (RuntimeServices.ToBool(RuntimeServices.InvokeBinaryOperator("op_GreaterThan", firstTime, secondTime)))
 				{
 					thirdSpawn = RuntimeServices.UnboxSingle(firstTime);
